@@ -20,6 +20,9 @@ namespace DalroBex
                 Directory.Delete(Application.StartupPath + "\\cache", true);
             }
             Directory.CreateDirectory(Application.StartupPath + "\\cache");
+            // Under Mono a dialog shown from a pool thread (备份完成, the update prompt) leaves a WinForms
+            // SynchronizationContext on that thread, and HttpWebRequest's continuations posted there never run.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             // Xpcom must be initialized from the xulrunner folder before any Gecko control is
