@@ -163,21 +163,26 @@ public class JobTests
     [Fact]
     public void UpdateCheck_NewerVersionStartsTheUpdaterAndExits()
     {
-        File.Delete(Path.Combine(Ui.Dir, "DalroBexUpdate.log"));
-        SiteFixture.Start("2.0.0");
-        try
+        if (!Ui.InChildProcess)
         {
-            using (Ui ui = new Ui())
+            File.Delete(Path.Combine(Ui.Dir, "DalroBexUpdate.log"));
+            SiteFixture.Start("2.0.0");
+            try
             {
-                Ui.Answer("易房大师有新版本，是否立即更新？", "Yes");
-                Ui.WaitFor(() => ui.Ended);
-                Ui.WaitFor(() => Log("DalroBexUpdate.log").StartsWith("started"));
-                Assert.False(Ui.MessageShown("确定要退出易房大师吗？"));
+                Ui.RunInChildProcess("JobTests.UpdateCheck_NewerVersionStartsTheUpdaterAndExits");
             }
+            finally
+            {
+                SiteFixture.Start(OfficeSite.ClientVersion);
+            }
+            return;
         }
-        finally
+        using (Ui ui = new Ui())
         {
-            SiteFixture.Start(OfficeSite.ClientVersion);
+            Ui.Answer("易房大师有新版本，是否立即更新？", "Yes");
+            Ui.WaitFor(() => ui.Ended);
+            Ui.WaitFor(() => Log("DalroBexUpdate.log").StartsWith("started"));
+            Assert.False(Ui.MessageShown("确定要退出易房大师吗？"));
         }
     }
 
@@ -303,6 +308,7 @@ public class JobTests
             GeckoWebBrowser browser = window.Controls.OfType<GeckoWebBrowser>().Single();
             Ui.WaitFor(() => (string)window.Invoke((Func<string>)(() => browser.DocumentTitle)) == "计算工具");
             window.Invoke((Action)window.Close);
+            Ui.WaitFor(() => !window.Visible);
         }
     }
 
@@ -319,6 +325,7 @@ public class JobTests
             Assert.Equal("户型图", window.Text);
             Assert.Equal(new Size(1000, 600), window.Size);
             window.Invoke((Action)window.Close);
+            Ui.WaitFor(() => !window.Visible);
         }
     }
 

@@ -109,9 +109,7 @@ namespace DalroBex.Common
             {
                 try
                 {
-                    // OpenOrCreate does not truncate, so writing content shorter than the existing
-                    // file leaves the old tail bytes after it.
-                    fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+                    fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 }
                 catch
                 {
