@@ -150,13 +150,13 @@ public class JobTests
         string folder = Ui.NewFolder();
         using (Ui ui = new Ui())
         {
-            ui.Title("备份|房源|area=东区");
+            ui.Title("备份|房源|area=北区");
             Ui.ChooseFolder(folder);
             Ui.Answer("备份完成", "OK");
             Assert.Equal(new[] { "房源1.xls" }, Directory.GetFiles(folder).Select(Path.GetFileName));
             string[] rows = File.ReadAllLines(Path.Combine(folder, "房源1.xls"));
-            Assert.Equal(8, rows.Length);
-            Assert.All(rows.Skip(1), row => Assert.Equal("东区", row.Split('\t')[1]));
+            Assert.Equal(7, rows.Length);
+            Assert.All(rows.Skip(1), row => Assert.Equal("北区", row.Split('\t')[1]));
         }
     }
 
@@ -191,17 +191,19 @@ public class JobTests
     {
         using (Ui ui = new Ui())
         {
-            ui.Click("pic_changeserver");
             ListBox list = ui.Control<ListBox>("CBServiceList");
-            Ui.WaitFor(() => ui.Do(() => list.Visible));
             Assert.Equal(4, list.Items.Count);
-            Assert.False(ui.Do(() => ui.Browser.Visible));
-            ui.Do(() => list.SelectedIndex = 2);
-            ui.Do(() => ui.Browser.Document.GetElementById("user").SetAttribute("value", "typed"));
-            ui.Click("PServiceOK");
-            Ui.Answer("连接成功，请您登陆！", "OK");
-            Ui.WaitFor(() => ui.Do(() => ui.Browser.Visible && !list.Visible));
-            Assert.NotEqual("typed", ui.Do(() => ui.Browser.Document.GetElementById("user").GetAttribute("value")));
+            for (int server = 0; server < 4; server++)
+            {
+                ui.Click("pic_changeserver");
+                Ui.WaitFor(() => ui.Do(() => list.Visible && !ui.Browser.Visible));
+                ui.Do(() => list.SelectedIndex = server);
+                ui.Do(() => ui.Browser.Document.GetElementById("user").SetAttribute("value", "typed"));
+                ui.Click("PServiceOK");
+                Ui.Answer("连接成功，请您登陆！", "OK");
+                Ui.WaitFor(() => ui.Do(() => ui.Browser.Visible && !list.Visible));
+                Assert.NotEqual("typed", ui.Do(() => ui.Browser.Document.GetElementById("user").GetAttribute("value")));
+            }
         }
     }
 

@@ -82,6 +82,13 @@ public sealed class Ui : IDisposable
     private static Control marshal;
     private readonly ManualResetEvent ended = new ManualResetEvent(false);
 
+    /// <summary>
+    /// Mono's XplatUI.PostMessage. WM_QUIT posted to the window of the UI thread ends its message loop, where
+    /// Application.ExitThread posts it to the main form, which may already be gone.
+    /// </summary>
+    private static readonly MethodInfo PostQuit = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(BindingFlags.NonPublic | BindingFlags.Static)
+        .Single(m => m.Name == "PostMessage" && m.GetParameters().Length == 4 && m.GetParameters()[1].ParameterType.IsEnum);
+
     static Ui()
     {
         Thread thread = new Thread(() =>
@@ -236,7 +243,7 @@ public sealed class Ui : IDisposable
     {
         for (int i = 0; i < 20 && !Ended; i++)
         {
-            marshal.BeginInvoke((Action)Application.ExitThread);
+            PostQuit.Invoke(null, new object[] { marshal.Handle, Enum.ToObject(PostQuit.GetParameters()[1].ParameterType, 0x12), IntPtr.Zero, IntPtr.Zero });
             ended.WaitOne(500);
         }
     }

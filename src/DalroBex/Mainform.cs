@@ -68,6 +68,7 @@ namespace DalroBex
         private PictureBox loading;
         private PictureBox pic_huxingtu;
         private string url;
+        private UpLoadMedia u;
 
         protected override void Dispose(bool disposing)
         {
@@ -701,7 +702,7 @@ namespace DalroBex
         /// <param name="title"></param>
         private void UpdateMedia(string title)
         {
-            UpLoadMedia u = new UpLoadMedia();
+            if (u == null || u.IsDisposed) u = new UpLoadMedia();
             if (title.Contains("视频"))
             {
                 GeckoElement CookiesElement = geckoWebBrowser1.Document.GetElementById("uploadMediaCookies");
