@@ -122,8 +122,7 @@ public class JobTests
             ui.Home();
             ui.Title("查看视频|fy-view");
             ShowMedia window = Ui.WaitForForm<ShowMedia>();
-            GeckoWebBrowser browser = window.Controls.OfType<GeckoWebBrowser>().Single();
-            Ui.WaitFor(() => (string)window.Invoke((Func<string>)(() => browser.DocumentTitle)) == "房源视频");
+            GeckoWebBrowser browser = Ui.WaitForPage(window, "房源视频");
             Assert.Equal(new Uri("http://localhost/ShowMedia.aspx?guid=fy-view"), browser.Url);
         }
     }
@@ -307,8 +306,7 @@ public class JobTests
             ui.Home();
             ui.Click("pic_jisuangongju");
             Calculator window = Ui.WaitForForm<Calculator>();
-            GeckoWebBrowser browser = window.Controls.OfType<GeckoWebBrowser>().Single();
-            Ui.WaitFor(() => (string)window.Invoke((Func<string>)(() => browser.DocumentTitle)) == "计算工具");
+            Ui.WaitForPage(window, "计算工具");
             window.Invoke((Action)window.Close);
             Ui.WaitFor(() => !window.Visible);
         }
@@ -322,8 +320,7 @@ public class JobTests
             ui.Home();
             ui.Click("pic_huxingtu");
             Calculator window = Ui.WaitForForm<Calculator>();
-            GeckoWebBrowser browser = window.Controls.OfType<GeckoWebBrowser>().Single();
-            Ui.WaitFor(() => (string)window.Invoke((Func<string>)(() => browser.DocumentTitle)) == "户型图");
+            Ui.WaitForPage(window, "户型图");
             Assert.Equal("户型图", window.Text);
             Assert.Equal(new Size(1000, 600), window.Size);
             window.Invoke((Action)window.Close);

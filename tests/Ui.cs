@@ -78,6 +78,7 @@ public sealed class Ui : IDisposable
             Assert.True(child.ExitCode == 0 && output.Contains("Total: 1, Errors: 0, Failed: 0, Skipped: 0"), output);
         }
     }
+
     private static readonly BlockingCollection<Action> Runs = new BlockingCollection<Action>();
     private static Control marshal;
     private readonly ManualResetEvent ended = new ManualResetEvent(false);
@@ -195,6 +196,14 @@ public sealed class Ui : IDisposable
             Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out");
             Thread.Sleep(50);
         }
+    }
+
+    /// <summary>Waits until the browser of a window that the program opened shows the page with this title.</summary>
+    public static GeckoWebBrowser WaitForPage(Form window, string title)
+    {
+        GeckoWebBrowser browser = window.Controls.OfType<GeckoWebBrowser>().Single();
+        WaitFor(() => (string)window.Invoke((Func<string>)(() => browser.DocumentTitle)) == title);
+        return browser;
     }
 
     public static T WaitForForm<T>(Func<T, bool> match = null) where T : Form
