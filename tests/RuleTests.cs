@@ -53,6 +53,30 @@ public class RuleTests
     }
 
     [Fact]
+    public void ChooseVideo_AfterTheUploadWindowIsClosedShowsTheGroupInTheNewWindow()
+    {
+        string folder = Ui.NewFolder();
+        string first = Path.Combine(folder, "a.mp4"), second = Path.Combine(folder, "c.wmv");
+        File.WriteAllBytes(first, new byte[300 * 1024]);
+        File.WriteAllBytes(second, new byte[200 * 1024]);
+        using (Ui ui = new Ui())
+        {
+            ui.Home();
+            ui.Title("选择视频|fy-101");
+            Ui.ChooseFile(first);
+            UpLoadMedia closed = Ui.WaitForForm<UpLoadMedia>(f => Find(f, "fy-101group") != null);
+            Ui.WaitFor(() => Find(closed, "fy-101lblMediaSpeed").Text == "上传完成");
+            closed.Invoke((Action)closed.Close);
+            ui.Title("选择视频|fy-102");
+            Ui.ChooseFile(second);
+            UpLoadMedia window = Ui.WaitForForm<UpLoadMedia>(f => f != closed && Find(f, "fy-102group") != null);
+            Control group = Find(window, "fy-102group");
+            Assert.True((bool)window.Invoke((Func<bool>)(() => window.ClientRectangle.Contains(group.Bounds))), "group lies outside the window");
+            Ui.WaitFor(() => Find(window, "fy-102lblMediaSpeed").Text == "上传完成");
+        }
+    }
+
+    [Fact]
     public void BackUp_RefusesASecondWhileOneRuns()
     {
         string folder = Ui.NewFolder();

@@ -13,11 +13,7 @@ namespace DalroBex
 {   //上传媒体文件
     public class UpLoadMedia : Form
     {
-        /// <summary>
-        /// Static, so the count of groups already laid out carries over to every instance of the
-        /// form for the life of the process.
-        /// </summary>
-        private static int groupcount = 0;//分组的数目
+        private int groupcount = 0;//分组的数目
         public string action = "";//上传或选择视频
         public string fyguid = "";//反映GUID
         /// <summary>
