@@ -2,8 +2,10 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Common;
 using DalroBex;
@@ -328,6 +330,30 @@ public class JobTests
         }
     }
 
+    /// <summary>Downloads on a UI thread of its own, as a form's handler would, and hands back the bar.</summary>
+    private static ProgressBar Download(string url, string file)
+    {
+        ProgressBar bar = null;
+        Exception error = null;
+        Thread thread = new Thread(() =>
+        {
+            try
+            {
+                bar = new ProgressBar();
+                DownLoadFile.DownloadFile(url, file, bar);
+            }
+            catch (Exception e)
+            {
+                error = e;
+            }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        Assert.Null(error);
+        return bar;
+    }
+
     [Fact]
     public void DownloadFile_WritesTheBodyAndMovesTheBar()
     {
@@ -335,17 +361,32 @@ public class JobTests
         new Random(2).NextBytes(body);
         File.WriteAllBytes(Path.Combine(SiteFixture.Data, "media", "download.bin"), body);
         string file = Path.Combine(Ui.NewFolder(), "download.bin");
-        ProgressBar bar = null;
-        System.Threading.Thread thread = new System.Threading.Thread(() =>
-        {
-            bar = new ProgressBar();
-            DownLoadFile.DownloadFile("http://localhost/media/download.bin", file, bar);
-        });
-        thread.SetApartmentState(System.Threading.ApartmentState.STA);
-        thread.Start();
-        thread.Join();
+        ProgressBar bar = Download("http://localhost/media/download.bin", file);
         Assert.Equal(body, File.ReadAllBytes(file));
         Assert.Equal(body.Length, bar.Maximum);
         Assert.Equal(body.Length, bar.Value);
+    }
+
+    [Fact]
+    public void DownloadFile_WithNoLengthFromTheServer()
+    {
+        byte[] body = new byte[50 * 1024 + 3];
+        new Random(4).NextBytes(body);
+        using (HttpListener server = new HttpListener())
+        {
+            server.Prefixes.Add("http://localhost:8089/");
+            server.Start();
+            server.BeginGetContext(result =>
+            {
+                HttpListenerResponse response = server.EndGetContext(result).Response;
+                response.SendChunked = true;
+                response.OutputStream.Write(body, 0, body.Length);
+                response.Close();
+            }, null);
+            string file = Path.Combine(Ui.NewFolder(), "chunked.bin");
+            ProgressBar bar = Download("http://localhost:8089/chunked.bin", file);
+            Assert.Equal(body, File.ReadAllBytes(file));
+            Assert.Equal(body.Length, bar.Value);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.IO;
 using System.Windows.Forms;
@@ -16,19 +17,20 @@ namespace Common
             HttpWebRequest myrq = (HttpWebRequest)HttpWebRequest.Create(URL);
             HttpWebResponse myrp = (HttpWebResponse)myrq.GetResponse();
             long totalBytes = myrp.ContentLength;
+            // A body past int.MaxValue bytes moves the bar one step per scale bytes. ContentLength
+            // is -1 when the server sends no length; the bar then counts bytes up to int.MaxValue.
+            long scale = totalBytes / int.MaxValue + 1;
             if (prog != null)
             {
-                // ContentLength is -1 when the server sends no length, and the cast keeps only the
-                // low 32 bits of larger values, so Maximum must be at least the final byte count
-                // for the Value assignments below to stay in range.
-                prog.Maximum = (int)totalBytes;
+                prog.Maximum = totalBytes < 0 ? int.MaxValue : (int)(totalBytes / scale);
             }
             Stream st = myrp.GetResponseStream();
-            Stream so = new FileStream(filename, FileMode.Create);
+            Stream so = null;
             long totalDownloadedByte = 0;
             byte[] by = new byte[1024];
             try
             {
+                so = new FileStream(filename, FileMode.Create);
                 int osize = st.Read(by, 0, (int)by.Length);
                 while (osize > 0)
                 {
@@ -39,16 +41,16 @@ namespace Common
                     so.Write(by, 0, osize);
                     if (prog != null)
                     {
-                        prog.Value = (int)totalDownloadedByte;
+                        prog.Value = (int)Math.Min(totalDownloadedByte / scale, prog.Maximum);
                     }
                     osize = st.Read(by, 0, (int)by.Length);
                 }
             }
             finally
             {
-                // The file is closed before the network stream, and both run even when a Read or
-                // Write throws.
-                so.Close();
+                // The file is closed before the network stream, and the network stream is closed
+                // even when the file cannot be created or a Read or Write throws.
+                if (so != null) so.Close();
                 st.Close();
             }
         }
