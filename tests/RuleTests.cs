@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DalroBex;
+using Site;
 using Xunit;
 
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
@@ -77,6 +78,22 @@ public class RuleTests
     }
 
     [Fact]
+    public void ChooseVideo_RefusedByTheSiteSaysTheUploadFailed()
+    {
+        string video = Path.Combine(Ui.NewFolder(), "late.mp4");
+        File.WriteAllBytes(video, new byte[100 * 1024]);
+        using (Ui ui = new Ui())
+        {
+            ui.Home();
+            SiteFixture.Start(OfficeSite.ClientVersion);
+            ui.Title("选择视频|fy-late");
+            Ui.ChooseFile(video);
+            UpLoadMedia window = Ui.WaitForForm<UpLoadMedia>(f => Find(f, "fy-lategroup") != null);
+            Ui.WaitFor(() => Find(window, "fy-latelblMediaSpeed").Text == "上传失败");
+        }
+    }
+
+    [Fact]
     public void BackUp_RefusesASecondWhileOneRuns()
     {
         string folder = Ui.NewFolder();
@@ -105,6 +122,26 @@ public class RuleTests
             string[] rows = File.ReadAllLines(Path.Combine(folder, "房源1.xls"));
             Assert.Equal(8, rows.Length);
             Assert.All(rows.Skip(1), row => Assert.Equal("东区", row.Split('\t')[1]));
+        }
+    }
+
+    [Fact]
+    public void BackUp_WhenTheSiteDoesNotAnswerSaysItFailed()
+    {
+        using (Ui ui = new Ui())
+        {
+            SiteFixture.Stop();
+            try
+            {
+                ui.Title("备份|房源|area=");
+                Ui.ChooseFolder(Ui.NewFolder());
+                Ui.Answer("备份失败", "OK");
+                Assert.False(Ui.MessageShown("备份完成"));
+            }
+            finally
+            {
+                SiteFixture.Start(OfficeSite.ClientVersion);
+            }
         }
     }
 

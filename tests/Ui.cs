@@ -36,12 +36,13 @@ public sealed class SiteFixture : IDisposable
         site.StandardOutput.ReadLine();
     }
 
-    private static void Stop()
+    public static void Stop()
     {
         if (site != null)
         {
             site.Kill();
             site.WaitForExit();
+            site = null;
         }
     }
 

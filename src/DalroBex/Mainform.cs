@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using DalroBex.Config;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
 using DalroBex.Common;
 using System.Diagnostics;
 using Skybound.Gecko;
@@ -586,7 +587,8 @@ namespace DalroBex
             if (!winfromutil.IsConnected())
             {
                 MessageBox.Show("网络连接失败", "提示");
-                Application.Exit();
+                // No message loop runs yet, so Application.Exit would not stop the form from opening.
+                Environment.Exit(0);
                 return;
             }
             else
@@ -639,6 +641,7 @@ namespace DalroBex
         /// </summary>
         private void LoadGeckoWebBrowser()
         {
+            geckoWebBrowser1.DocumentCompleted -= new EventHandler(geckoWebBrowser1_DocumentCompleted);
             geckoWebBrowser1.DocumentCompleted += new EventHandler(geckoWebBrowser1_DocumentCompleted);
             geckoWebBrowser1.Navigate(SysConfig.GetConfig().SiteIndex);
             geckoWebBrowser1.Visible = false;
@@ -930,13 +933,16 @@ namespace DalroBex
                             {
                                 return;
                             }
-                            FileUtil.Write(filedir, data);
+                            if (!FileUtil.Write(filedir, data))
+                            {
+                                throw new IOException(filedir);
+                            }
                             pageindex++;
                         }
                         
                     };
-                    WriteSignHand.BeginInvoke(new AsyncCallback(BactClallBack), null);
                     isbackup = true;
+                    WriteSignHand.BeginInvoke(new AsyncCallback(BactClallBack), null);
                 }
             }
         }
@@ -959,6 +965,15 @@ namespace DalroBex
         private void BactClallBack(IAsyncResult result)
         {
             isbackup = false;
+            try
+            {
+                ((AsynMehodHandler)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("备份失败", "提示", MessageBoxButtons.OK);
+                return;
+            }
             MessageBox.Show("备份完成", "提示", MessageBoxButtons.OK);
         }
         /// <summary>

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DalroBex.Common;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using DalroBex.Config;
 using System.IO;
@@ -226,15 +227,15 @@ namespace DalroBex
 
         public void UpMedia(string file, string guid)
         {
-            // Handlers are added to static HttpClient events on every upload and never removed, so
-            // each later upload has all of the earlier subscriptions.
+            // The static HttpClient events keep one subscription per window, however many uploads it runs.
+            HttpClient.OnLabelChange -= HttpClient_OnLabelChange;
             HttpClient.OnLabelChange += HttpClient_OnLabelChange;
+            HttpClient.OnProgressChange -= HttpClient_OnProgressChange;
             HttpClient.OnProgressChange += HttpClient_OnProgressChange;
             upinglist.Add(guid, file);
-            // The uploaded name is a fresh GUID with the file's extension, then "|" and
-            // this.fyguid. It reads the current field fyguid, not the guid argument, so it can
-            // differ if fyguid changed after the upload began.
-            HttpClient.Upload_Request(SysConfig.GetConfig().UpMediaPath, file, Guid.NewGuid().ToString() + "." + FileHelper.GetExtension(file) + "|" + this.fyguid, Cookies, this.GetControl(guid + "prog") as ProgressBar, this.GetControl(guid + "lblMediaSpeed") as Label);
+            // The uploaded name is a fresh GUID with the file's extension, then "|" and the guid
+            // this upload was started for.
+            HttpClient.Upload_Request(SysConfig.GetConfig().UpMediaPath, file, Guid.NewGuid().ToString() + "." + FileHelper.GetExtension(file) + "|" + guid, Cookies, this.GetControl(guid + "prog") as ProgressBar, this.GetControl(guid + "lblMediaSpeed") as Label);
         }
 
         /// <summary>
@@ -274,13 +275,22 @@ namespace DalroBex
         public void FinishCallBack(IAsyncResult res)
         {
             string guid = res.AsyncState.ToString();
-            // This runs after UpMedia returns or throws, so both lists are cleared either way and
-            // "上传完成" is shown even if the upload failed.
+            // This runs after UpMedia returns or throws, so both lists are cleared either way;
+            // EndInvoke rethrows what UpMedia threw, and the label then says the upload failed.
             uplist.Remove(guid);
             upinglist.Remove(guid);
+            string state = "上传完成";
+            try
+            {
+                ((UpMediaHandler)((AsyncResult)res).AsyncDelegate).EndInvoke(res);
+            }
+            catch (Exception)
+            {
+                state = "上传失败";
+            }
 
             Label label = this.GetControl(guid + "lblMediaSpeed") as Label;
-            HttpClient_OnLabelChange(label, "上传完成");
+            HttpClient_OnLabelChange(label, state);
         }
 
         private void InitializeComponent()
@@ -318,6 +328,8 @@ namespace DalroBex
             {
                 components.Dispose();
             }
+            HttpClient.OnLabelChange -= HttpClient_OnLabelChange;
+            HttpClient.OnProgressChange -= HttpClient_OnProgressChange;
             base.Dispose(disposing);
         }
     }

@@ -233,8 +233,8 @@ namespace DalroBex.Common
         public static string[] GetFiles(string dir, string patt)
         {
             // Only dots are escaped. Any other regex characters in patt act as regex, and the
-            // match covers the full path Directory.GetFiles returns, not just the file name,
-            // without regard to case.
+            // match covers the file name of each path Directory.GetFiles returns, without regard
+            // to case.
             string sPattern = "(?i)^" + patt.Replace(".", "\\.") + "$";
 
             Regex rgx = new Regex(sPattern);
@@ -247,7 +247,7 @@ namespace DalroBex.Common
                 string[] files = Directory.GetFiles(dir);
 
                 foreach (string s in files)
-                    if (rgx.IsMatch(s))
+                    if (rgx.IsMatch(Path.GetFileName(s)))
                         retList.Add(s);
 
             }
@@ -264,12 +264,12 @@ namespace DalroBex.Common
         /// <param name="dir"></param>
         public static void CreateDir(string dir)
         {
-            // Any dot counts as a file path and the part after the last backslash is dropped, so a
-            // folder named "v1.2" loses its last segment. A dotted path with no backslash makes
-            // LastIndexOf return -1 and Substring throw.
-            if (dir.Contains("."))//判断是否为文件地址，如"\download\start.html"
+            // A dot in the part after the last backslash counts as a file path, and that part is
+            // dropped, so a last folder named "v1.2" is not created; a file name alone leaves ".".
+            int last = dir.LastIndexOf("\\");
+            if (dir.Substring(last + 1).Contains("."))//判断是否为文件地址，如"\download\start.html"
             {
-                dir = dir.Substring(0, dir.LastIndexOf("\\"));
+                dir = last < 0 ? "." : dir.Substring(0, last + 1);
             }
             if (!Directory.Exists(dir))
             {
