@@ -65,11 +65,11 @@ namespace DalroBex
         private ListBox CBServiceList;
         private PictureBox PServiceOK;
         private GeckoWebBrowser geckoWebBrowser1;
-        private WinformUtil winfromutil = new WinformUtil();
+        private WinformUtil winformutil = new WinformUtil();
         private PictureBox loading;
         private PictureBox pic_huxingtu;
         private string url;
-        private UpLoadMedia u;
+        private UpLoadMedia upLoadMedia;
 
         protected override void Dispose(bool disposing)
         {
@@ -383,7 +383,7 @@ namespace DalroBex
             this.pic_login_guanbi.TabStop = false;
             this.pic_login_guanbi.Click += new System.EventHandler(this.pic_login_guanbi_Click);
             this.pic_login_guanbi.MouseLeave += new System.EventHandler(this.pic_login_guanbi_MouseLeave);
-            this.pic_login_guanbi.MouseMove += new System.Windows.Forms.MouseEventHandler(this.pictureBox1_MouseMove);
+            this.pic_login_guanbi.MouseMove += new System.Windows.Forms.MouseEventHandler(this.pic_login_guanbi_MouseMove);
             // 
             // pnlLoginBottom
             // 
@@ -466,7 +466,7 @@ namespace DalroBex
             this.pic_logo.Size = new System.Drawing.Size(89, 51);
             this.pic_logo.TabIndex = 4;
             this.pic_logo.TabStop = false;
-            this.pic_logo.Click += new System.EventHandler(this.pictureBox1_Click);
+            this.pic_logo.Click += new System.EventHandler(this.pic_logo_Click);
             // 
             // PnlLeft
             // 
@@ -522,7 +522,7 @@ namespace DalroBex
             this.PServiceOK.TabIndex = 10;
             this.PServiceOK.TabStop = false;
             this.PServiceOK.Visible = false;
-            this.PServiceOK.Click += new System.EventHandler(this.BServiceOK_Click);
+            this.PServiceOK.Click += new System.EventHandler(this.PServiceOK_Click);
             // 
             // geckoWebBrowser1
             // 
@@ -584,7 +584,7 @@ namespace DalroBex
         public MainForm()
         {
             InitializeComponent();
-            if (!winfromutil.IsConnected())
+            if (!winformutil.IsConnected())
             {
                 MessageBox.Show("网络连接失败", "提示");
                 // No message loop runs yet, so Application.Exit would not stop the form from opening.
@@ -593,7 +593,7 @@ namespace DalroBex
             }
             else
             {
-                winfromutil.CmdPing("www.baidu.com");
+                winformutil.CmdPing("www.baidu.com");
             }
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(WinformUtil.MainForm_FormClosing);
             this.StartPosition = FormStartPosition.CenterScreen;
@@ -624,7 +624,7 @@ namespace DalroBex
                     geckoWebBrowser1.Document.GetElementById("companyid").SetAttribute("value", companyid);
                 }
                 messagestr = geckoWebBrowser1.Document.GetElementById("ss").GetAttribute("value").ToString();
-                geckoWebBrowser1.Document.GetElementById("key").SetAttribute("value", "登陆|" + messagestr + "|" + System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(winfromutil.GetDiskID(), "MD5"));
+                geckoWebBrowser1.Document.GetElementById("key").SetAttribute("value", "登陆|" + messagestr + "|" + System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(winformutil.GetDiskID(), "MD5"));
 
                 geckoWebBrowser1.Visible = true;
                 loading.Visible = false;
@@ -688,7 +688,7 @@ namespace DalroBex
                 this.Width = 1024;
                 this.Height = 768;
                 this.geckoWebBrowser1.Height = 763;
-                this.winfromutil.SetWorkHeight(this);
+                this.winformutil.SetWorkHeight(this);
                 PnlLeft.Width += 5;
                 url = "首页";
                 this.picLoginTop.Height = 0;
@@ -696,7 +696,7 @@ namespace DalroBex
                 pic_login_guanbi.Visible = false;
                 pic_logo.Visible = false;
                 geckoWebBrowser1.Location = new Point(-3, 0);
-                winfromutil.SetMid(this);
+                winformutil.SetMid(this);
             }
         }
         /// <summary>
@@ -705,18 +705,17 @@ namespace DalroBex
         /// <param name="title"></param>
         private void UpdateMedia(string title)
         {
-            if (u == null || u.IsDisposed) u = new UpLoadMedia();
+            if (upLoadMedia == null || upLoadMedia.IsDisposed) upLoadMedia = new UpLoadMedia();
             if (title.Contains("视频"))
             {
-                GeckoElement CookiesElement = geckoWebBrowser1.Document.GetElementById("uploadMediaCookies");
-                u.Cookies = CookiesElement.InnerHtml;
+                upLoadMedia.Cookies = geckoWebBrowser1.Document.GetElementById("uploadMediaCookies").InnerHtml;
                 if (title.Contains("选择视频"))
                 {
-                    u.action = "选择视频";
+                    upLoadMedia.action = "选择视频";
                 }
                 else if (title.Contains("上传视频"))
                 {
-                    u.action = "上传视频";
+                    upLoadMedia.action = "上传视频";
                 }
                 else if (title.Contains("查看视频"))//查看视频
                 {
@@ -724,8 +723,8 @@ namespace DalroBex
                     showmedia.Show();
                     return;
                 }
-                u.fyguid = title.Split('|')[1];
-                u.SelectMedia();
+                upLoadMedia.fyguid = title.Split('|')[1];
+                upLoadMedia.SelectMedia();
             }
         }
         /// <summary>
@@ -788,7 +787,7 @@ namespace DalroBex
             
                 if (!isEncryptSessionId)
                 {
-                    string str = "登陆|" + Common.AES.Encrypt(ss) + "|" + System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(winfromutil.GetDiskID(), "MD5");
+                    string str = "登陆|" + Common.AES.Encrypt(ss) + "|" + System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(winformutil.GetDiskID(), "MD5");
                     geckoWebBrowser1.Document.Title = str;
                     isEncryptSessionId = true;
                 }
@@ -798,7 +797,7 @@ namespace DalroBex
         private void notifyIcon1_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
-                winfromutil.MinimizedToNormal(this);
+                winformutil.MinimizedToNormal(this);
             else if (e.Button == System.Windows.Forms.MouseButtons.Right)
                contextMenuStrip1.Show();
         }
@@ -843,7 +842,7 @@ namespace DalroBex
         /// <param name="e"></param>
         private void pictureBox2_Click(object sender, EventArgs e)
         {
-            winfromutil.NormalToMinimized(this);
+            winformutil.NormalToMinimized(this);
         }
         /// <summary>
         /// 最大化
@@ -859,7 +858,7 @@ namespace DalroBex
                 w = 1024;
                 h = 768;
             }
-            winfromutil.MaxOrRestoreForm(this, w, h);
+            winformutil.MaxOrRestoreForm(this, w, h);
         }
         /// <summary>
         /// 关闭
@@ -874,14 +873,14 @@ namespace DalroBex
         /// <summary>
         /// 委托
         /// </summary>
-        private delegate void AsynMehodHandler();
+        private delegate void AsynMethodHandler();
 
         /// <summary>
         /// 检查更新
         /// </summary>
         private void CheckUpdate()
         {
-            new AsynMehodHandler(delegate()
+            new AsynMethodHandler(delegate()
              {
                  HttpClient client = new HttpClient(SysConfig.GetConfig().GetUpdateNumberPath);
                  string parames = client.GetString();
@@ -917,7 +916,7 @@ namespace DalroBex
                 string filedir;
                 if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
                 {
-                    AsynMehodHandler WriteSignHand = delegate()
+                    AsynMethodHandler backUpHandler = delegate()
                     {
                         HttpClient hc = new HttpClient();
                         while (true)
@@ -942,7 +941,7 @@ namespace DalroBex
                         
                     };
                     isbackup = true;
-                    WriteSignHand.BeginInvoke(new AsyncCallback(BactClallBack), null);
+                    backUpHandler.BeginInvoke(new AsyncCallback(BackUpCallBack), null);
                 }
             }
         }
@@ -962,12 +961,12 @@ namespace DalroBex
         /// 异步回调
         /// </summary>
         /// <param name="result"></param>
-        private void BactClallBack(IAsyncResult result)
+        private void BackUpCallBack(IAsyncResult result)
         {
             isbackup = false;
             try
             {
-                ((AsynMehodHandler)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
+                ((AsynMethodHandler)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
             }
             catch (Exception)
             {
@@ -1008,17 +1007,17 @@ namespace DalroBex
         }
         private void pic_suoxiao_Click(object sender, EventArgs e)
         {
-            winfromutil.NormalToMinimized(this);
+            winformutil.NormalToMinimized(this);
         }
         private void pic_fangda_Click(object sender, EventArgs e)
         {
-            winfromutil.MaxOrRestoreForm(this, 1024, 768);
+            winformutil.MaxOrRestoreForm(this, 1024, 768);
         }
         private void pic_guanbi_Click(object sender, EventArgs e)
         {
             Application.Exit();
         }
-        private void pictureBox1_MouseMove(object sender, MouseEventArgs e)
+        private void pic_login_guanbi_MouseMove(object sender, MouseEventArgs e)
         {
             pic_login_guanbi.Image = global::DalroBex.Resource1.btn_login_guanbi2;
         }
@@ -1110,7 +1109,7 @@ namespace DalroBex
         {
             System.Diagnostics.Process.Start("iexplore.exe", SysConfig.GetConfig().GuanWang);
         }
-        private void pictureBox1_Click(object sender, EventArgs e)
+        private void pic_logo_Click(object sender, EventArgs e)
         {
             System.Diagnostics.Process.Start("iexplore.exe", SysConfig.GetConfig().GuanWang);
         }
@@ -1125,7 +1124,7 @@ namespace DalroBex
                 CBServiceList.SelectedIndex = 0;
             }
         }
-        private void BServiceOK_Click(object sender, System.EventArgs e)
+        private void PServiceOK_Click(object sender, System.EventArgs e)
         {
             string str = CBServiceList.SelectedItem.ToString();
             if (str != null)
@@ -1150,14 +1149,14 @@ namespace DalroBex
             }
 
 
-            if (!winfromutil.IsConnected())
+            if (!winformutil.IsConnected())
             {
                 MessageBox.Show("网络连接失败", "提示");
                 Application.Exit();
                 return;
             }
 
-            if (winfromutil.CmdPing(SysConfig.GetConfig().SiteHost.Replace("http://", "")) != "连接")
+            if (winformutil.CmdPing(SysConfig.GetConfig().SiteHost.Replace("http://", "")) != "连接")
             {
                 MessageBox.Show("当前服务器连接不可用，请选择其他服务器！", "提示");
                 return;
@@ -1180,9 +1179,9 @@ namespace DalroBex
             {
                 string userName = ((GeckoElement)geckoWebBrowser1.Document.Body.GetElementsByTagName("h1")[0]).TextContent.Replace("\r", "").Trim();
 
-                string compan = ((GeckoElement)geckoWebBrowser1.Document.Body.GetElementsByTagName("h2")[0]).TextContent;
-                compan = compan.Substring(compan.IndexOf('/') + 1, (compan.IndexOf('[')) - 1 - compan.IndexOf('/')).Replace("\r", "").Trim();
-                Process.Start(Application.StartupPath + "\\WEBIM\\WebIM.exe", string.Format("{0}&{1}", compan, userName));
+                string company = ((GeckoElement)geckoWebBrowser1.Document.Body.GetElementsByTagName("h2")[0]).TextContent;
+                company = company.Substring(company.IndexOf('/') + 1, (company.IndexOf('[')) - 1 - company.IndexOf('/')).Replace("\r", "").Trim();
+                Process.Start(Application.StartupPath + "\\WEBIM\\WebIM.exe", string.Format("{0}&{1}", company, userName));
             }
         }
         /// <summary>
