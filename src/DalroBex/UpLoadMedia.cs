@@ -24,7 +24,7 @@ namespace DalroBex
         /// </summary>
         private static Dictionary<string, string> uplist = new Dictionary<string, string>();//未上传的列表,GUID--文件名
         private static Dictionary<string, string> upinglist = new Dictionary<string, string>();//正在上传的列表,GUID--文件名
-        public string Cookies { get => b; set => b = value; }//cookies用于上传头
+        public string Cookies { get => cookies; set => cookies = value; }//cookies用于上传头
 
         [DllImport("USER32.DLL")]  //导入 user32.dll         
         public static extern int GetSystemMenu(int hwnd, int bRevert);
@@ -41,7 +41,7 @@ namespace DalroBex
         private const int SC_CLOSE = 61536; //关闭窗口
 
         private OpenFileDialog openFileDialog1;
-        private string b;//保存cookies
+        private string cookies;//保存cookies
         private System.ComponentModel.IContainer components = null;
 
         private delegate void UpMediaHandler(string file, string guid);
@@ -128,41 +128,41 @@ namespace DalroBex
         /// <param name="medianame">文件名</param>
         private void AddUpGroup(string medianame)
         {
-            Label label2 = new Label();
-            label2.Location = new Point(20, 25);
-            label2.Name = this.fyguid + "lblSpeed";
-            label2.Size = new Size(65, 12);
-            label2.Text = "上传速度：";
+            Label lblSpeed = new Label();
+            lblSpeed.Location = new Point(20, 25);
+            lblSpeed.Name = this.fyguid + "lblSpeed";
+            lblSpeed.Size = new Size(65, 12);
+            lblSpeed.Text = "上传速度：";
 
-            Label label3 = new Label();
-            label3.Location = new Point(92, 25);
-            label3.Name = this.fyguid + "lblMediaSpeed";
+            Label lblMediaSpeed = new Label();
+            lblMediaSpeed.Location = new Point(92, 25);
+            lblMediaSpeed.Name = this.fyguid + "lblMediaSpeed";
 
-            ProgressBar progressBar1 = new ProgressBar();
-            progressBar1.Name = this.fyguid + "prog";
-            progressBar1.Location = new Point(22, 49);
-            progressBar1.Size = new Size(530, 23);
-            progressBar1.Maximum = int.MaxValue;
-            progressBar1.Minimum = 0;
-            progressBar1.Value = 0;
+            ProgressBar prog = new ProgressBar();
+            prog.Name = this.fyguid + "prog";
+            prog.Location = new Point(22, 49);
+            prog.Size = new Size(530, 23);
+            prog.Maximum = int.MaxValue;
+            prog.Minimum = 0;
+            prog.Value = 0;
 
-            GroupBox groupBox1 = new GroupBox();
-            groupBox1.Controls.Add(label2);
-            groupBox1.Controls.Add(label3);
-            groupBox1.Controls.Add(progressBar1);
+            GroupBox group = new GroupBox();
+            group.Controls.Add(lblSpeed);
+            group.Controls.Add(lblMediaSpeed);
+            group.Controls.Add(prog);
             if (groupcount == 0)
             {
-                groupBox1.Location = new Point(12, 12);
+                group.Location = new Point(12, 12);
             }
             else
             {
                 // Each group is 80 high with a 12 gap, so group n sits at y = 80n + 12(n + 1); for
                 // n = 2 that gives 160 + 36 = 196.
-                groupBox1.Location = new Point(12, groupcount * 80 + (groupcount + 1) * 12);
+                group.Location = new Point(12, groupcount * 80 + (groupcount + 1) * 12);
             }
-            groupBox1.Name = this.fyguid + "group";
-            groupBox1.Size = new Size(580, 80);
-            groupBox1.Text = medianame;
+            group.Name = this.fyguid + "group";
+            group.Size = new Size(580, 80);
+            group.Text = medianame;
 
             if (groupcount == 0)
             {
@@ -174,7 +174,7 @@ namespace DalroBex
             {
                 this.Height += 92;
             }
-            this.Controls.Add(groupBox1);
+            this.Controls.Add(group);
             groupcount++;
         }
 
@@ -203,9 +203,9 @@ namespace DalroBex
 
         private bool KeysContains(Dictionary<string, string> dic, string key)
         {
-            foreach (string var in dic.Keys)
+            foreach (string guid in dic.Keys)
             {
-                if (var == key)
+                if (guid == key)
                 {
                     return true;
                 }
