@@ -31,7 +31,7 @@ namespace Common
             try
             {
                 so = new FileStream(filename, FileMode.Create);
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
                     totalDownloadedByte = osize + totalDownloadedByte;
@@ -43,7 +43,7 @@ namespace Common
                     {
                         prog.Value = (int)Math.Min(totalDownloadedByte / scale, prog.Maximum);
                     }
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
                 }
             }
             finally

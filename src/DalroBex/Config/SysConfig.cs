@@ -8,7 +8,7 @@ namespace DalroBex.Config
     [Serializable, XmlRoot()]
     public class SysConfig
     {
-        private const string SystemConfigFloder = @"\sysconfig\";
+        private const string SystemConfigFolder = @"\sysconfig\";
         /// <summary>
         /// Cached instance shared by both GetConfig overloads; whichever loaded last is what the
         /// parameterless overload returns.
@@ -140,7 +140,7 @@ namespace DalroBex.Config
             config = new SysConfig();
             // The new SysConfig only supplies the type; the result of LoadXml replaces it. If the
             // cast with as fails, config is null and the next call loads again.
-            config = SerializerUtil.LoadXml(Application.StartupPath + @"\sysconfig\sysconfig.xml", config.GetType()) as SysConfig;
+            config = SerializerUtil.LoadXml(Application.StartupPath + SystemConfigFolder + "sysconfig.xml", config.GetType()) as SysConfig;
             return config;
         }
 
@@ -157,7 +157,7 @@ namespace DalroBex.Config
             {
                 config = new SysConfig();
             }
-            config = SerializerUtil.LoadXml(Application.StartupPath + SystemConfigFloder + configname, config.GetType()) as SysConfig;
+            config = SerializerUtil.LoadXml(Application.StartupPath + SystemConfigFolder + configname, config.GetType()) as SysConfig;
             return config;
         }
     }
