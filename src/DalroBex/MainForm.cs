@@ -890,7 +890,9 @@ namespace DalroBex
                      {
                          System.Diagnostics.Process.Start(Application.StartupPath + "\\DalroBexUpdate.exe");
                          this.FormClosing -= new System.Windows.Forms.FormClosingEventHandler(WinformUtil.MainForm_FormClosing);
-                         Application.Exit();
+                         // This runs on a pool thread; Mono's Application.Exit disposes the forms on the
+                         // calling thread, where it can crash against the UI thread's painting.
+                         this.Invoke(new MethodInvoker(Application.Exit));
                      }
                  }
              }
