@@ -883,8 +883,8 @@ namespace DalroBex
             new AsynMethodHandler(delegate()
              {
                  HttpClient client = new HttpClient(SysConfig.GetConfig().GetUpdateNumberPath);
-                 string parames = client.GetString();
-                 if (parames != SysConfig.GetConfig().UpdateNumber)
+                 string updateNumber = client.GetString();
+                 if (updateNumber != SysConfig.GetConfig().UpdateNumber)
                  {
                      if (MessageBox.Show("易房大师有新版本，是否立即更新？", "更新提示", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes)
                      {
