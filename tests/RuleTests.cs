@@ -26,7 +26,7 @@ public class RuleTests
             Ui.ChooseFile(video);
             Ui.Answer("文件大小不能超过10M", "OK");
             ui.Do(() => { });
-            Assert.All(Application.OpenForms.OfType<UpLoadMedia>().ToArray(), window => Assert.Null(Find(window, "fy-biggroup")));
+            Assert.All(Ui.OpenForms().OfType<UpLoadMedia>().ToArray(), window => Assert.Null(Find(window, "fy-biggroup")));
         }
     }
 

@@ -107,7 +107,7 @@ public sealed class Ui : IDisposable
     /// <summary>Runs Program.Main on the one UI thread of the test run, as the program runs it on its main thread.</summary>
     public Ui()
     {
-        MainForm[] before = Application.OpenForms.OfType<MainForm>().ToArray();
+        MainForm[] before = OpenForms().OfType<MainForm>().ToArray();
         Runs.Add(() =>
         {
             try
@@ -116,11 +116,11 @@ public sealed class Ui : IDisposable
             }
             finally
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+                foreach (Form f in OpenForms()) f.Dispose();
                 ended.Set();
             }
         });
-        WaitFor(() => (Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => !before.Contains(f))) != null);
+        WaitFor(() => (Form = OpenForms().OfType<MainForm>().FirstOrDefault(f => !before.Contains(f))) != null);
         WaitFor(() => Do(() => Browser.DocumentTitle) == "易房大师登陆");
     }
 
@@ -210,13 +210,28 @@ public sealed class Ui : IDisposable
     public static T WaitForForm<T>(Func<T, bool> match = null) where T : Form
     {
         T found = null;
-        WaitFor(() => (found = Application.OpenForms.OfType<T>().ToArray().FirstOrDefault(f => f.Visible && (match == null || match(f)))) != null);
+        WaitFor(() => (found = OpenForms().OfType<T>().FirstOrDefault(f => f.Visible && (match == null || match(f)))) != null);
         return found;
+    }
+
+    /// <summary>The open forms; a form opening or closing on another thread meanwhile makes the copy start again.</summary>
+    public static Form[] OpenForms()
+    {
+        while (true)
+        {
+            try
+            {
+                return Application.OpenForms.Cast<Form>().ToArray();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
     }
 
     public static bool MessageShown(string text)
     {
-        return Application.OpenForms.Cast<Form>().ToArray().Any(f => f.Visible && f.GetType().Name == "MessageBoxForm" && (string)Private(f, "msgbox_text") == text);
+        return OpenForms().Any(f => f.Visible && f.GetType().Name == "MessageBoxForm" && (string)Private(f, "msgbox_text") == text);
     }
 
     /// <summary>Waits for a message box with this text and presses its button.</summary>
