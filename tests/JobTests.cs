@@ -164,26 +164,21 @@ public class JobTests
     [Fact]
     public void UpdateCheck_NewerVersionStartsTheUpdaterAndExits()
     {
-        if (!Ui.InChildProcess)
+        File.Delete(Path.Combine(Ui.Dir, "DalroBexUpdate.log"));
+        SiteFixture.Start("2.0.0");
+        try
         {
-            File.Delete(Path.Combine(Ui.Dir, "DalroBexUpdate.log"));
-            SiteFixture.Start("2.0.0");
-            try
+            using (Ui ui = new Ui())
             {
-                Ui.RunInChildProcess("JobTests.UpdateCheck_NewerVersionStartsTheUpdaterAndExits");
+                Ui.Answer("易房大师有新版本，是否立即更新？", "Yes");
+                Ui.WaitFor(() => ui.Ended);
+                Ui.WaitFor(() => Log("DalroBexUpdate.log").StartsWith("started"));
+                Assert.False(Ui.MessageShown("确定要退出易房大师吗？"));
             }
-            finally
-            {
-                SiteFixture.Start(OfficeSite.ClientVersion);
-            }
-            return;
         }
-        using (Ui ui = new Ui())
+        finally
         {
-            Ui.Answer("易房大师有新版本，是否立即更新？", "Yes");
-            Ui.WaitFor(() => ui.Ended);
-            Ui.WaitFor(() => Log("DalroBexUpdate.log").StartsWith("started"));
-            Assert.False(Ui.MessageShown("确定要退出易房大师吗？"));
+            SiteFixture.Start(OfficeSite.ClientVersion);
         }
     }
 

@@ -22,10 +22,7 @@ public sealed class SiteFixture : IDisposable
 
     public SiteFixture()
     {
-        if (!Ui.InChildProcess)
-        {
-            Start(OfficeSite.ClientVersion);
-        }
+        Start(OfficeSite.ClientVersion);
     }
 
     /// <summary>(Re)starts the site, which answers the update check with this latest client version.</summary>
@@ -56,30 +53,6 @@ public sealed class SiteFixture : IDisposable
 public sealed class Ui : IDisposable
 {
     public static readonly string Dir = Application.StartupPath;
-    private const string Child = "DALROBEX_TEST_CHILD";
-
-    /// <summary>True in a test process started by RunInChildProcess, which uses its parent's site.</summary>
-    public static bool InChildProcess
-    {
-        get { return Environment.GetEnvironmentVariable(Child) != null; }
-    }
-
-    /// <summary>
-    /// Runs one test in a test process of its own. Under Mono, Application.Exit from a worker thread ends
-    /// the message loop dependably only in a process whose loop has not run before.
-    /// </summary>
-    public static void RunInChildProcess(string test)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("mono", "Tests.exe -method " + test) { UseShellExecute = false, RedirectStandardOutput = true };
-        start.EnvironmentVariables[Child] = "1";
-        using (Process child = Process.Start(start))
-        {
-            string output = child.StandardOutput.ReadToEnd();
-            child.WaitForExit();
-            Assert.True(child.ExitCode == 0 && output.Contains("Total: 1, Errors: 0, Failed: 0, Skipped: 0"), output);
-        }
-    }
-
     private static readonly BlockingCollection<Action> Runs = new BlockingCollection<Action>();
     private static Control marshal;
     private readonly ManualResetEvent ended = new ManualResetEvent(false);
